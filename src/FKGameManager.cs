@@ -4,8 +4,8 @@ using System.Collections;
 public class FKGameManager : Manager<FKGameManager> {
 	
 	public static bool DEBUG_VERSION = false;	
-	public enum GameStates { WaitStart = 0, Slideshow, PrepareShot, Shot, HappySad } 
-	public enum GameTypes { EASY = 0, MEDIUM, TIME_ATTACK, SURVIVAL }
+	public enum GameStates { WaitStart = 0, Slideshow, PrepareShot, Shot, HappySad, None, PAUSED, INIT = WaitStart } 
+	public enum GameTypes { EASY = 0, MEDIUM, TIME_ATTACK, SURVIVAL, TUTORIAL }
 	public enum GameOverTypes { None = 0, Timeout, NoBalls, Finished }
 	public enum StadiumFlashesCategory { VIEWZONE_ONLY = 0, ALL_STADIUM }
 	public enum StadiumFlashesSpeed { NONE = 0, LOW, NORMAL, HIGH, VERY_HIGH, SUPER }

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class CheatsManager : MonoBehaviour {
 	
+	void Update() { HandleCheats(); }
 	/// <summary>
 	/// Test keys, only while preparing a shot: K forces a target hit, H forces a lost ball.
 	/// </summary>

@@ -1,0 +1,2 @@
+// Namespaces some files import that hold nothing the game uses.
+namespace DALTETEC.Game.Management { }
