@@ -334,7 +334,7 @@ public class FKBall : MonoBehaviour
 				LevelRoot.Instance.BroadcastMessage("OnMissed");
 				break;
 			case BallCommentType.tooShort:
-				LevelRoot.Instance.BroadcastMessage("OnMissed");
+				LevelRoot.Instance.BroadcastMessage("OnMissedShort");
 				break;
 		}
 		

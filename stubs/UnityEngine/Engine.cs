@@ -212,18 +212,25 @@ namespace UnityEngine
 			return true;
 		}
 
-		// SendMessage / BroadcastMessage: enabled behaviours of active objects only.
+		// SendMessage / BroadcastMessage: enabled behaviours of active objects only. A broadcast walks
+		// the tree as it reaches each object, so a child that a parent's handler has just activated
+		// gets the message too.
 		internal static void Send(GameObject go, string name, bool hasValue, object value, SendMessageOptions options, bool broadcast)
 		{
-			List<MonoBehaviour> targets = new List<MonoBehaviour>();
-			foreach (GameObject g in broadcast ? Subtree(go) : new List<GameObject> { go })
-				if (g.activeInHierarchy)
-					foreach (Component c in g.comps) if (c is MonoBehaviour mb) targets.Add(mb);
-			bool received = false;
-			foreach (MonoBehaviour mb in targets)
-				if (!mb.destroyed && mb.on && mb.go.activeInHierarchy && Call(mb, name, hasValue, value)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!SendTo(go, name, hasValue, value, broadcast) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + name + " has no receiver! (" + go.name + ")");
+		}
+
+		static bool SendTo(GameObject go, string name, bool hasValue, object value, bool broadcast)
+		{
+			bool received = false;
+			if (go.activeInHierarchy)
+				foreach (Component c in go.comps.ToArray())
+					if (c is MonoBehaviour mb && !mb.destroyed && mb.on && mb.go.activeInHierarchy && Call(mb, name, hasValue, value)) received = true;
+			if (broadcast)
+				foreach (Transform k in go.tr.kids.ToArray())
+					if (!k.go.destroyed && SendTo(k.go, name, hasValue, value, true)) received = true;
+			return received;
 		}
 
 		// ---- Instantiate ----

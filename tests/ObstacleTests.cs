@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ObstacleTests
+{
+	static Game BeginCollege()
+	{
+		Game game = new Game();
+		game.Choose("ButtonCollege");
+		game.Run("press space");
+		game.Until(() => game.Aiming);
+		return game;
+	}
+
+	// Scores (k) or loses (h) the shot in play with a test key and waits for the next aim.
+	static void Shot(Game game, string key)
+	{
+		game.Run("press " + key, "wait 75");
+		game.Until(() => game.Aiming, 1000);
+	}
+
+	static void HitUntil(Game game, Func<StageInfo, bool> wanted)
+	{
+		for (int i = 0; i < 6 && !wanted(game.Stage); i++) Shot(game, "k");
+		Assert.True(wanted(game.Stage), "stage not reached");
+	}
+
+	// Reaches the wanted stage with a combo of at most 3, so the ball carries no fire (a fiery ball
+	// bursts balloons instead of bouncing off them): a lost ball (h) resets the combo.
+	static void ReachWithoutFire(Game game, Func<StageInfo, bool> wanted)
+	{
+		for (int i = 0; i < 8 && !wanted(game.Stage); i++) Shot(game, game.Manager.ComboCounter >= 3 ? "h" : "k");
+		Assert.True(wanted(game.Stage) && game.Manager.ComboCounter <= 3, "stage not reached");
+	}
+
+	static bool BalloonStage(StageInfo s) { return s.BalloonObstaclePositionType > 0; }
+	static bool HordeStage(StageInfo s) { return s.HordeTimeToReach > 0; }
+	static FKCameraManager.CamStates Cam { get { return Manager<FKCameraManager>.Get().CamState; } }
+
+	static string Flyers(Game game)
+	{
+		return string.Join("\n", game.Run("screen").Split('\n').Where(l => l.Contains("Flyer")));
+	}
+
+	// Job 6: once the balloon has risen it stands in the path of a kick at the target; the ball
+	// bounces back from it and is lost.
+	[Fact]
+	public void RisenBalloonBouncesAKickAtTheTargetAndTheBallIsLost()
+	{
+		using (Game game = BeginCollege())
+		{
+			ReachWithoutFire(game, BalloonStage);
+			int balls = game.Manager.GetBalls();
+			game.Run("wait 175");
+			FKBall ball = game.Manager.Ball;
+			game.Run("down space", "wait " + game.HoldForTarget(), "up space");
+			game.Until(() => !ball.IsGrounded, 200);
+			bool reversed = false;
+			for (int i = 0; i < 300 && !ball.IsGrounded; i++)
+			{
+				game.Run("wait 1");
+				reversed |= ball.transform.position.x > 5 && ball.rigidbody.velocity.x > 0;
+			}
+			BalloonAnim obstacle = UnityEngine.Object.FindObjectOfType<BalloonAnim>();
+			Assert.True(ball.HitType == FKBall.HitTypes.nothing, "the kick hit the " + ball.HitType + "; balloon player in state "
+				+ obstacle.FSMState + " at " + obstacle.transform.position + ", balloon at " + obstacle.balloon.transform.position);
+			Assert.True(reversed, "the ball was not sent back; it ended at " + ball.transform.position);
+			Assert.Equal(balls - 1, game.Manager.GetBalls());
+		}
+	}
+
+	// A lower kick meets the player hanging from the balloon, which costs the ball.
+	[Fact]
+	public void LowKickHitsTheBalloonPlayerAndCostsTheBall()
+	{
+		using (Game game = BeginCollege())
+		{
+			HitUntil(game, BalloonStage);
+			Shot(game, "h");
+			game.Run("wait 175");
+			int score = game.Manager.Score;
+			game.Kick(game.HoldForTarget() - 11);
+			Assert.Equal(FKBall.HitTypes.balloonPlayer, game.Manager.Ball.HitType);
+			Assert.Equal(1, game.Manager.GetBalls());
+			Assert.Equal(score, game.Manager.Score);
+			Assert.Contains("textField: BALL LOST", Flyers(game));
+		}
+	}
+
+	// Job 7: on a stage with a horde, a kicker who waits is tackled and loses a ball.
+	[Fact]
+	public void HordeTacklesAKickerWhoWaits()
+	{
+		using (Game game = BeginCollege())
+		{
+			HitUntil(game, HordeStage);
+			game.TakeLog();
+			for (int i = 0; i < 500 && Cam != FKCameraManager.CamStates.tackled; i++) game.Run("wait 1");
+			Assert.True(Cam == FKCameraManager.CamStates.tackled, "not tackled after 10 s; runners: " + string.Join(", ",
+				UnityEngine.Object.FindObjectsOfType<HordeAnim>().Select(h => h.FSMState + " at " + h.transform.position)));
+			Assert.Contains("HORDE OnTackle", game.TakeLog());
+			Assert.Equal(2, game.Manager.GetBalls());
+			Assert.Contains("TACKLED! BALL LOST", Flyers(game));
+		}
+	}
+
+	// A kick before the runners arrive stops them: no tackle.
+	[Fact]
+	public void KickBeforeTheHordeArrivesIsNotTackled()
+	{
+		using (Game game = BeginCollege())
+		{
+			HitUntil(game, HordeStage);
+			Shot(game, "h");
+			game.TakeLog();
+			game.Kick(game.HoldForTarget());
+			Assert.Equal(FKBall.HitTypes.target, game.Manager.Ball.HitType);
+			game.Run("wait 300");
+			Assert.DoesNotContain("OnTackle", game.TakeLog());
+			Assert.Equal(2, game.Manager.GetBalls());
+		}
+	}
+
+	// Tackled with the last ball: the game ends on the tackled view, then the reward page.
+	[Fact]
+	public void TackleOnTheLastBallEndsOnTheTackledView()
+	{
+		using (Game game = BeginCollege())
+		{
+			HitUntil(game, HordeStage);
+			Shot(game, "h");
+			Shot(game, "h");
+			game.Until(() => game.Manager.GetBalls() == 0, 500);
+			Assert.Equal(FKGameManager.GameOverTypes.NoBalls, game.Manager.GameOverType);
+			game.Until(() => Cam == FKCameraManager.CamStates.finishTackled, 300);
+			game.Until(() => game.UI.ActivePageName == "RewardPage", 300);
+		}
+	}
+}
