@@ -188,7 +188,9 @@ public static class Scenes
 
 		GameObject hud = Page(ui, "GameHUD", "OnEnter", "OnExit");
 		GameHUD h = hud.AddComponent<GameHUD>();
+		// The balls left: placeholder icons shown as text on the text screen.
 		h.ball1 = Go("ball1", hud, 0, 3); h.ball2 = Go("ball2", hud, 0, 2); h.ball3 = Go("ball3", hud, 0, 1);
+		foreach (GameObject icon in new[] { h.ball1, h.ball2, h.ball3 }) icon.AddComponent<UITextField>().text = "O";
 		h.ballFailedCross = Go("ballFailedCross", hud);
 		h.distanceBg = Go("distanceBg", hud); h.tfDistance = Text("Distance", hud).gameObject;
 		h.targetScoreBg = Go("targetScoreBg", hud);

@@ -44,6 +44,7 @@ public class KickTests
 	{
 		using (Game game = Begin("ButtonCollege"))
 		{
+			HitUntil(game, s => s.HordeTimeToReach <= 0);
 			float start = game.Stage.StartShootAngle;
 			Assert.Equal(start, Inputs.CurrentShootAngle);
 			game.Run("down left", "wait 4", "up left");

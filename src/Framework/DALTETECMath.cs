@@ -46,31 +46,10 @@ namespace DALTETEC.Math
 			return m;
 		}
 
-		// Rotation of the (unscaled) axes, from the rotation matrix whose columns they are.
+		// Rotation of the axes: the one that turns forward onto zAxis with yAxis up.
 		public Quaternion rotation
 		{
-			get
-			{
-				Vector3 x = xAxis.normalized, y = yAxis.normalized, z = zAxis.normalized;
-				float trace = x.x + y.y + z.z;
-				if (trace > 0.0f)
-				{
-					float s = Mathf.Sqrt(trace + 1.0f) * 2.0f;
-					return new Quaternion((y.z - z.y) / s, (z.x - x.z) / s, (x.y - y.x) / s, 0.25f * s);
-				}
-				if (x.x > y.y && x.x > z.z)
-				{
-					float s = Mathf.Sqrt(1.0f + x.x - y.y - z.z) * 2.0f;
-					return new Quaternion(0.25f * s, (y.x + x.y) / s, (z.x + x.z) / s, (y.z - z.y) / s);
-				}
-				if (y.y > z.z)
-				{
-					float s = Mathf.Sqrt(1.0f + y.y - x.x - z.z) * 2.0f;
-					return new Quaternion((y.x + x.y) / s, 0.25f * s, (z.y + y.z) / s, (z.x - x.z) / s);
-				}
-				float t = Mathf.Sqrt(1.0f + z.z - x.x - y.y) * 2.0f;
-				return new Quaternion((z.x + x.z) / t, (z.y + y.z) / t, 0.25f * t, (x.y - y.x) / t);
-			}
+			get { return Quaternion.LookRotation(zAxis, yAxis); }
 		}
 	}
 

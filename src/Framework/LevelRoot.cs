@@ -21,12 +21,7 @@ public class LevelRoot : MonoBehaviour
 	// Puts the Managers object and the UI manager's object under this Root, so they receive its broadcasts.
 	public void Initialize()
 	{
-		GameObject managers = GameObject.FindGameObjectWithTag("Managers");
-		if (managers != null)
-			managers.transform.parent = transform;
-
-		UIManager2 ui = Manager<UIManager2>.Get();
-		if (ui != null)
-			ui.transform.parent = transform;
+		GameObject.FindGameObjectWithTag("Managers").transform.parent = transform;
+		Manager<UIManager2>.Get().transform.parent = transform;
 	}
 }

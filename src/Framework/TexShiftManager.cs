@@ -35,18 +35,13 @@ public class TexShiftManager : MonoBehaviour
 
 	void Update()
 	{
-		if (TimeManager.Instance == null)
-			return;
-
 		float time = TimeManager.Instance.MasterSource.TotalTime;
 		foreach (Entry e in entries)
 		{
-			if (e.interval <= 0.0f)
-				continue;
-			while (time >= e.nextTime)
+			if (time >= e.nextTime)
 			{
 				e.material.mainTextureOffset = e.material.mainTextureOffset + e.step;
-				e.nextTime += e.interval;
+				e.nextTime = time + e.interval;
 			}
 		}
 	}
