@@ -51,6 +51,23 @@ public sealed class Game : IDisposable
 	public DALTETEC.UI.UIManager2 UI { get { return Manager<DALTETEC.UI.UIManager2>.Get(); } }
 	public StageInfo Stage { get { return GameObject.FindGameObjectWithTag("LevelsManager").GetComponent<FKLevelsManager>().GetStageInfo(); } }
 
+	/// <summary>A fresh run whose saved progress has every mode unlocked.</summary>
+	public static Game Unlocked()
+	{
+		string file = Path.Combine(Path.GetTempPath(), "fieldgoal-test-" + Guid.NewGuid().ToString("N") + ".txt");
+		File.WriteAllLines(file, new[] { "medium=1", "timeAttack=1", "survival=1" });
+		return new Game(file);
+	}
+
+	/// <summary>Chooses a mode, skips the slideshow with space and waits for the first aim.</summary>
+	public Game Playing(string modeButton)
+	{
+		Choose(modeButton);
+		Run("press space");
+		Until(() => Aiming);
+		return this;
+	}
+
 	/// <summary>Clicks a mode on the start page and waits through the loading page.</summary>
 	public void Choose(string modeButton)
 	{

@@ -7,18 +7,6 @@ using Over = FKGameManager.GameOverTypes;
 
 public class GameOverTests
 {
-	// Starts a mode (all modes unlocked), skips the slideshow and waits for the first aim.
-	static Game Begin(string mode)
-	{
-		string file = Path.Combine(Path.GetTempPath(), "fieldgoal-over-" + Guid.NewGuid().ToString("N") + ".txt");
-		File.WriteAllLines(file, new[] { "medium=1", "timeAttack=1", "survival=1" });
-		Game game = new Game(file);
-		game.Choose(mode);
-		game.Run("press space");
-		game.Until(() => game.Aiming);
-		return game;
-	}
-
 	// Scores (k) or loses (h) the shot in play with a test key; runs until the next aim or the end.
 	static void Shot(Game game, string key)
 	{
@@ -45,7 +33,7 @@ public class GameOverTests
 	[InlineData("ButtonPro")]
 	public void HalfTimeFollowsTheThirdShotThenShotFour(string mode)
 	{
-		using (Game game = Begin(mode))
+		using (Game game = Game.Unlocked().Playing(mode))
 		{
 			Shot(game, "k");
 			Shot(game, "k");
@@ -69,7 +57,7 @@ public class GameOverTests
 	[InlineData("ButtonTimeAttack", "hhh", Over.Finished, "TIME ATTACK")]
 	public void GameEndsPerModeOnTheRewardPage(string mode, string keys, Over end, string label)
 	{
-		using (Game game = Begin(mode))
+		using (Game game = Game.Unlocked().Playing(mode))
 		{
 			foreach (char key in keys)
 			{
@@ -86,7 +74,7 @@ public class GameOverTests
 	[Fact]
 	public void TimeAttackClockRunsDownHitsAddTimeAndTimeUpEndsTheGame()
 	{
-		using (Game game = Begin("ButtonTimeAttack"))
+		using (Game game = Game.Unlocked().Playing("ButtonTimeAttack"))
 		{
 			Assert.Contains("text Time: 0:30", game.Run("screen"));
 			game.Run("wait 100");
@@ -122,7 +110,7 @@ public class GameOverTests
 	[InlineData("ButtonTimeAttack", "kkhhh", Over.Finished, 3, 0)]
 	public void NextShotDecidesHowTheGameEnds(string mode, string keys, Over end, int shot, int balls)
 	{
-		using (Game game = Begin(mode))
+		using (Game game = Game.Unlocked().Playing(mode))
 		{
 			foreach (char key in keys)
 			{
@@ -149,7 +137,7 @@ public class GameOverTests
 	[InlineData(true, Over.None)]
 	public void TimeUpDuringAKickIsDecidedByTheKick(bool hit, Over end)
 	{
-		using (Game game = Begin("ButtonTimeAttack"))
+		using (Game game = Game.Unlocked().Playing("ButtonTimeAttack"))
 		{
 			ReachPlainStage(game);
 			if (!hit) game.Run("down left", "wait 40", "up left");

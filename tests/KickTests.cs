@@ -7,18 +7,6 @@ using Xunit;
 
 public class KickTests
 {
-	// Starts a mode (all modes unlocked), skips the slideshow and waits for the first aim.
-	static Game Begin(string mode)
-	{
-		string file = Path.Combine(Path.GetTempPath(), "fieldgoal-kick-" + Guid.NewGuid().ToString("N") + ".txt");
-		File.WriteAllLines(file, new[] { "medium=1", "timeAttack=1", "survival=1" });
-		Game game = new Game(file);
-		game.Choose(mode);
-		game.Run("press space");
-		game.Until(() => game.Aiming);
-		return game;
-	}
-
 	// Scores shots with the test key k until the stage in play is the one wanted.
 	static void HitUntil(Game game, Func<StageInfo, bool> wanted)
 	{
@@ -42,7 +30,7 @@ public class KickTests
 	[Fact]
 	public void AimTurnsWithinSixteenPowerChargesAndReleaseKicks()
 	{
-		using (Game game = Begin("ButtonCollege"))
+		using (Game game = Game.Unlocked().Playing("ButtonCollege"))
 		{
 			HitUntil(game, s => s.HordeTimeToReach <= 0);
 			float start = game.Stage.StartShootAngle;
@@ -79,7 +67,7 @@ public class KickTests
 	[InlineData(StageInfo.DistanceType.FAR, "GREAT", 100)]
 	public void TargetHitScoresPointsTimesComboAndRaisesCombo(StageInfo.DistanceType distance, string title, int points)
 	{
-		using (Game game = Begin("ButtonCollege"))
+		using (Game game = Game.Unlocked().Playing("ButtonCollege"))
 		{
 			HitUntil(game, s => s.PlayerStartPositionType == distance);
 			int combo = game.Manager.ComboCounter, score = game.Manager.Score;
@@ -96,7 +84,7 @@ public class KickTests
 	[Fact]
 	public void BackPlaneHitScoresFiftyAndResetsCombo()
 	{
-		using (Game game = Begin("ButtonSurvival"))
+		using (Game game = Game.Unlocked().Playing("ButtonSurvival"))
 		{
 			HitUntil(game, s => s.PlayerStartPositionType == StageInfo.DistanceType.VERY_CLOSE && game.Manager.ComboCounter > 1);
 			int score = game.Manager.Score;
@@ -116,7 +104,7 @@ public class KickTests
 	[InlineData(true)]
 	public void MissLosesABallWithABallLostFlyer(bool aimFarLeft)
 	{
-		using (Game game = Begin("ButtonCollege"))
+		using (Game game = Game.Unlocked().Playing("ButtonCollege"))
 		{
 			HitUntil(game, s => s.PlayerStartPositionType >= StageInfo.DistanceType.MID);
 			int score = game.Manager.Score;
@@ -134,7 +122,7 @@ public class KickTests
 	[Fact]
 	public void ComboMultiplierStopsAtNine()
 	{
-		using (Game game = Begin("ButtonSurvival"))
+		using (Game game = Game.Unlocked().Playing("ButtonSurvival"))
 		{
 			int expected = 0;
 			for (int hit = 1; hit <= 10; hit++)
@@ -152,7 +140,7 @@ public class KickTests
 	[Fact]
 	public void KickThroughExtraBallBonusAddsABall()
 	{
-		using (Game game = Begin("ButtonSurvival"))
+		using (Game game = Game.Unlocked().Playing("ButtonSurvival"))
 		{
 			HitUntil(game, s => s.BonusType == FKBonusManager.BonusTypes.EXTRA_BALL && s.PlayerStartPositionType == StageInfo.DistanceType.VERY_CLOSE);
 			game.TakeLog();
@@ -167,7 +155,7 @@ public class KickTests
 	[Fact]
 	public void ExtraBallStageWithThreeBallsPaysCurrency()
 	{
-		using (Game game = Begin("ButtonCollege"))
+		using (Game game = Game.Unlocked().Playing("ButtonCollege"))
 		{
 			HitUntil(game, s => s.PlayerStartPositionType == StageInfo.DistanceType.CLOSE && s.TargetType == StageInfo.TargetShapeType.HALF);
 			Assert.Equal(FKBonusManager.BonusTypes.CURRENCY, game.Stage.BonusType);
@@ -189,7 +177,7 @@ public class KickTests
 	[InlineData("ButtonCollege", FKBonusManager.BonusTypes.EXTRA_BALL, 0, 0, 0f, 0, "+1 BALL")]
 	public void BonusCollisionAwardsItsPrize(string mode, FKBonusManager.BonusTypes type, int lostFirst, int ballGain, float timeGain, int scoreGain, string flyer)
 	{
-		using (Game game = Begin(mode))
+		using (Game game = Game.Unlocked().Playing(mode))
 		{
 			for (int i = 0; i < lostFirst; i++) { game.Run("press h", "wait 75"); game.Until(() => game.Aiming, 1000); }
 			int balls = game.Manager.GetBalls(), score = game.Manager.Score;

@@ -5,15 +5,6 @@ using Xunit;
 
 public class MenuTests
 {
-	static Game AimingCollege()
-	{
-		Game game = new Game();
-		game.Choose("ButtonCollege");
-		game.Run("press space");
-		game.Until(() => game.Aiming);
-		return game;
-	}
-
 	static TimeSource Clock { get { return TimeManager.Instance.MasterSource; } }
 
 	static bool Popups(Game game, params string[] names)
@@ -71,7 +62,7 @@ public class MenuTests
 	[Fact]
 	public void ExitPopupConfirmReturnsToTheStartPageAndCancelStaysInTheGame()
 	{
-		using (Game game = AimingCollege())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			game.Run("click ButtonExit");
 			Assert.True(Popups(game, "PopupExit"));

@@ -5,15 +5,6 @@ using Xunit;
 
 public class ObstacleTests
 {
-	static Game BeginCollege()
-	{
-		Game game = new Game();
-		game.Choose("ButtonCollege");
-		game.Run("press space");
-		game.Until(() => game.Aiming);
-		return game;
-	}
-
 	// Scores (k) or loses (h) the shot in play with a test key and waits for the next aim.
 	static void Shot(Game game, string key)
 	{
@@ -49,7 +40,7 @@ public class ObstacleTests
 	[Fact]
 	public void RisenBalloonBouncesAKickAtTheTargetAndTheBallIsLost()
 	{
-		using (Game game = BeginCollege())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			ReachWithoutFire(game, BalloonStage);
 			int balls = game.Manager.GetBalls();
@@ -75,7 +66,7 @@ public class ObstacleTests
 	[Fact]
 	public void LowKickHitsTheBalloonPlayerAndCostsTheBall()
 	{
-		using (Game game = BeginCollege())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			HitUntil(game, BalloonStage);
 			Shot(game, "h");
@@ -93,7 +84,7 @@ public class ObstacleTests
 	[Fact]
 	public void HordeTacklesAKickerWhoWaits()
 	{
-		using (Game game = BeginCollege())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			HitUntil(game, HordeStage);
 			game.TakeLog();
@@ -110,7 +101,7 @@ public class ObstacleTests
 	[Fact]
 	public void KickBeforeTheHordeArrivesIsNotTackled()
 	{
-		using (Game game = BeginCollege())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			HitUntil(game, HordeStage);
 			Shot(game, "h");
@@ -127,7 +118,7 @@ public class ObstacleTests
 	[Fact]
 	public void TackleOnTheLastBallEndsOnTheTackledView()
 	{
-		using (Game game = BeginCollege())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			HitUntil(game, HordeStage);
 			Shot(game, "h");

@@ -35,14 +35,6 @@ public class RuleTests
 
 	static string StagesXml { get { return File.ReadAllText(CoreUtils.GetFullPath("stages.xml", false)); } }
 
-	static Game Aiming()
-	{
-		Game game = new Game();
-		KeyPlay.Start(game, "ButtonCollege");
-		game.Until(() => game.Aiming);
-		return game;
-	}
-
 	[Fact]
 	public void EachModesStagesAreLoadedAsInTheXml()
 	{
@@ -114,7 +106,7 @@ public class RuleTests
 	[Fact]
 	public void TestKeysScoreATargetHitAndLoseABall()
 	{
-		using (Game game = Aiming())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			game.Run("press k");
 			Assert.Equal(FKBall.HitTypes.target, game.Manager.Ball.HitType);
@@ -172,7 +164,7 @@ public class RuleTests
 	[Fact]
 	public void CameraStateMachineExitsBeforeEnteringReentersAndExecsEachFrame()
 	{
-		using (Game game = Aiming())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			GameObject camera = GameObject.FindGameObjectWithTag("MainCamera");
 			CameraStateLog log = camera.AddComponent<CameraStateLog>();
@@ -203,7 +195,7 @@ public class RuleTests
 	[Fact]
 	public void PopupStackBringsToFrontPopsClearsAndPausesTheClockWhileNotEmpty()
 	{
-		using (Game game = Aiming())
+		using (Game game = new Game().Playing("ButtonCollege"))
 		{
 			TimeSource clock = TimeManager.Instance.MasterSource;
 			game.Run("press p", "click ButtonExit");

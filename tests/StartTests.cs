@@ -6,13 +6,6 @@ using Xunit;
 
 public class StartTests
 {
-	static Game WithAllModesUnlocked()
-	{
-		string file = Path.Combine(Path.GetTempPath(), "fieldgoal-start-" + Guid.NewGuid().ToString("N") + ".txt");
-		File.WriteAllLines(file, new[] { "medium=1", "timeAttack=1", "survival=1" });
-		return new Game(file);
-	}
-
 	static Button ButtonNamed(string name) { return GameObject.Find(name).GetComponent<Button>(); }
 
 	static FKCameraManager.CamStates Cam { get { return Manager<FKCameraManager>.Get().CamState; } }
@@ -44,7 +37,7 @@ public class StartTests
 	[Fact]
 	public void UnlockedModeHasNoLockAndStartsWhenClicked()
 	{
-		using (Game game = WithAllModesUnlocked())
+		using (Game game = Game.Unlocked())
 		{
 			Assert.Equal(Button.StateType.Normal, ButtonNamed("ButtonPro").State);
 			Assert.Contains("no active button ButtonProInvisible", game.Run("over ButtonProInvisible"));
@@ -90,7 +83,7 @@ public class StartTests
 	[InlineData("ButtonSurvival", 1, "text Score: 0", "text Session: 1\n")]
 	public void EachModeStartsWithItsBallsClockAndTarget(string mode, int balls, string modeText, string session)
 	{
-		using (Game game = WithAllModesUnlocked())
+		using (Game game = Game.Unlocked())
 		{
 			game.Choose(mode);
 			game.Run("press space");
