@@ -29,9 +29,7 @@ public class MenuTests
 		{
 			game.Run("apppause");
 			Assert.True(Popups(game));
-			game.Choose("ButtonCollege");
-			game.Run("press space");
-			game.Until(() => game.Aiming);
+			game.Playing("ButtonCollege");
 
 			game.Run("press p");
 			Assert.True(Popups(game, "PopupPause"));
@@ -101,9 +99,7 @@ public class MenuTests
 			Assert.True(game.Manager.NavBarStartPage.gameObject.activeSelf);
 			Assert.False(bar.gameObject.activeSelf);
 
-			game.Choose("ButtonCollege");
-			game.Run("press space");
-			game.Until(() => game.Aiming);
+			game.Playing("ButtonCollege");
 			game.Run("click ButtonHelp");
 			Assert.True(Popups(game, "PopupTutorial"));
 			AssertStopped(game, true);

@@ -85,9 +85,7 @@ public class StartTests
 	{
 		using (Game game = Game.Unlocked())
 		{
-			game.Choose(mode);
-			game.Run("press space");
-			game.Until(() => game.Aiming);
+			game.Playing(mode);
 			string screen = game.Run("screen").Replace("\r", "");
 			Assert.Equal(balls, game.Manager.GetBalls());
 			Assert.Contains(modeText, screen);

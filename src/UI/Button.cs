@@ -37,22 +37,9 @@ namespace DALTETEC.UI
 			if (State != StateType.Disabled && Listening() && onClick != null) onClick.Invoke(this);
 		}
 
-		/// <summary>
-		/// The UITextField on this object or below it, inactive ones included; null if none.
-		/// </summary>
 		public UITextField GetTextField()
 		{
-			return FindTextField(transform);
-		}
-
-		private static UITextField FindTextField(Transform t)
-		{
-			UITextField field = t.GetComponent<UITextField>();
-			for (int i = 0; field == null && i < t.childCount; i++)
-			{
-				field = FindTextField(t.GetChild(i));
-			}
-			return field;
+			return GetComponentInChildren<UITextField>();
 		}
 	}
 }

@@ -19,11 +19,6 @@ namespace DALTETEC.UI
 		{
 			texts = new Dictionary<string, string>();
 			string path = DALTETEC.Core.CoreUtils.GetFullPath("Localization/en.txt", false);
-			if (!File.Exists(path))
-			{
-				Debug.LogError("Localization table not found: " + path);
-				return;
-			}
 			foreach (string line in File.ReadAllLines(path))
 			{
 				int eq = line.IndexOf('=');
