@@ -62,7 +62,8 @@ public class ObstacleTests
 		}
 	}
 
-	// A lower kick meets the player hanging from the balloon, which costs the ball.
+	// A lower kick stops in the player hanging from the balloon and sinks through him: that costs
+	// one ball, once, and the same stage is played again.
 	[Fact]
 	public void LowKickHitsTheBalloonPlayerAndCostsTheBall()
 	{
@@ -71,12 +72,16 @@ public class ObstacleTests
 			HitUntil(game, BalloonStage);
 			Shot(game, "h");
 			game.Run("wait 175");
+			StageInfo stage = game.Stage;
 			int score = game.Manager.Score;
 			game.Kick(game.HoldForTarget() - 11);
 			Assert.Equal(FKBall.HitTypes.balloonPlayer, game.Manager.Ball.HitType);
+			game.Run("wait 75");
+			game.Until(() => game.Aiming, 1000);
 			Assert.Equal(1, game.Manager.GetBalls());
 			Assert.Equal(score, game.Manager.Score);
-			Assert.Contains("textField: BALL LOST", Flyers(game));
+			Assert.Single(Flyers(game).Split('\n'), l => l.Contains("textField: BALL LOST"));
+			Assert.Same(stage, game.Stage);
 		}
 	}
 

@@ -130,7 +130,8 @@ namespace UnityEngine
 		}
 
 		// Sweeps a sphere from origin along direction; hits every enabled collider of an active object
-		// on the mask's layers, nearest first. point: the collider's point touched by the sphere.
+		// on the mask's layers, nearest first, but none the sphere already overlaps at the origin.
+		// point: the collider's point touched by the sphere.
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
@@ -141,26 +142,22 @@ namespace UnityEngine
 				if (!(comp is Collider col) || !Live(col, layerMask)) continue;
 				// Gap between the moving sphere and the solid: convex along the sweep.
 				Func<float, float> gap = t => (col.ClosestPoint(origin + dir * t) - (origin + dir * t)).magnitude - radius;
-				float hitT = 0;
-				if (gap(0) > 0)
+				if (gap(0) <= 0) continue;
+				float lo = 0, hi = maxDistance;
+				for (int i = 0; i < 60; i++)
 				{
-					float lo = 0, hi = maxDistance;
-					for (int i = 0; i < 60; i++)
-					{
-						float m1 = lo + (hi - lo) / 3, m2 = hi - (hi - lo) / 3;
-						if (gap(m1) < gap(m2)) hi = m2; else lo = m1;
-					}
-					float tMin = gap(maxDistance) <= 0 ? maxDistance : (lo + hi) / 2;
-					if (gap(tMin) > 0) continue;
-					float a = 0, b = tMin;
-					for (int i = 0; i < 50; i++)
-					{
-						float m = (a + b) / 2;
-						if (gap(m) <= 0) b = m; else a = m;
-					}
-					hitT = b;
+					float m1 = lo + (hi - lo) / 3, m2 = hi - (hi - lo) / 3;
+					if (gap(m1) < gap(m2)) hi = m2; else lo = m1;
 				}
-				hits.Add(new RaycastHit { collider = col, point = col.ClosestPoint(origin + dir * hitT), distance = hitT });
+				float tMin = gap(maxDistance) <= 0 ? maxDistance : (lo + hi) / 2;
+				if (gap(tMin) > 0) continue;
+				float a = 0, b = tMin;
+				for (int i = 0; i < 50; i++)
+				{
+					float m = (a + b) / 2;
+					if (gap(m) <= 0) b = m; else a = m;
+				}
+				hits.Add(new RaycastHit { collider = col, point = col.ClosestPoint(origin + dir * b), distance = b });
 			}
 			hits.Sort((x, y) => x.distance.CompareTo(y.distance));
 			return hits.ToArray();
