@@ -185,7 +185,7 @@ public class RewardsPage : MonoBehaviour
 		m_fUnlockTimer = -1.0f;
 		
 		// Texts and buttons
-		gameManager.Localization.AddTranslationText(btContinue.GetComponentInChildren<UITextField>(), "{continue}");
+		gameManager.Localization.AddTranslationText(btContinue.GetComponentsInChildren<UITextField>(true)[0], "{continue}");
 
 		// Por defecto ocultos
 		btContinue.SetActive(false);

@@ -125,6 +125,26 @@ public class RewardTests
 		}
 	}
 
+	// Menu before CONTINUE shows leaves that button hidden; the next reward page must still find
+	// its label, show it and submit.
+	[Fact]
+	public void RewardPageAfterLeavingTheLastOneWithMenuShowsContinueAndSubmits()
+	{
+		using (Game game = new Game())
+		{
+			KeyPlay.Shots(game, "ButtonCollege", "hhh");
+			game.Until(() => game.UI.ActivePageName == "RewardPage");
+			// The score is submitted once the page's animation has run; CONTINUE shows 4 s later.
+			Assert.Null(KeyPlay.Field(game.Run("wait 100", "screen"), "ButtonContinue"));
+			Assert.Contains("Highscore saved COLLEGE: 0", game.TakeLog());
+			game.Run("click ButtonMenu", "wait 60");
+
+			string screen = KeyPlay.Whole(game, "ButtonCollege", "hhh");
+			Assert.Equal(game.Localized("{continue}"), KeyPlay.Field(screen, "ButtonContinue"));
+			Assert.Contains("Highscore saved COLLEGE: 0", game.TakeLog());
+		}
+	}
+
 	[Fact]
 	public void FinishedProAboveItsTargetUnlocksSurvivalAndSubmitsUnderPro()
 	{
