@@ -333,10 +333,13 @@ public static class Scenes
 	}
 
 	// ---------------------------------------------------------------- levels
-	// The door line is x = 0; the kicker stands at positive x and kicks towards -x.
+	// The door line is x = 0 in the Root; the kicker stands at positive x and kicks towards -x. The
+	// Root stands at x = -50, so that the world origin, where the game parks the bonuses a stage
+	// does not use, lies behind the kicker and out of play.
 	static void BuildLevel()
 	{
 		GameObject root = Root();
+		root.transform.position = new Vector3(-50, 0, 0);
 		root.AddComponent<FKInputs>();
 
 		GameObject cam = Go("Camera", root, 30, 3, 0, "MainCamera");
@@ -428,7 +431,8 @@ public static class Scenes
 			runner.hordeRunClip = Clip("hordeRun", 3);
 		}
 
-		// Balloon obstacle: a player hanging from a balloon; the start spots are indexed from 1.
+		// Balloon obstacle: a player hanging from a balloon; the start spots are indexed from 1, each
+		// stage's spot puts the risen balloon in the path of a kick at that stage's target.
 		GameObject balloons = Go("Balloons", root);
 		balloons.AddComponent<BalloonController>();
 		GameObject obstacle = Go("BalloonPlayer", balloons, 0, 0, 0, "balloonPlayer");
@@ -444,7 +448,8 @@ public static class Scenes
 		balloonAnim.balloon.layer = LayerMask.NameToLayer("balloon");
 		balloonAnim.balloon.AddComponent<SphereCollider>().radius = .9f;
 		GameObject starts = Go("BalloonStartPositions", balloons, tag: "balloonStartPositions");
-		Go("Start0", starts, 10, 0, 0); Go("Start1", starts, 10, 0, 0); Go("Start2", starts, 14, 0, 2); Go("Start3", starts, 8, 0, -2);
+		Go("Start0", starts, 10, 0, 0); Go("Start1", starts, 10, 0, 0); Go("Start2", starts, 14, 0, 2); Go("Start3", starts, 9, 0, -1.3f);
+		Go("Start4", starts, 21.5f, 0, -1); Go("Start5", starts, 12.2f, 0, 4.5f);
 
 		Go("Referee", root, 4, 0, 8).AddComponent<Animation>().gameObject.AddComponent<RefereeAnim>();
 		Go("Flag", root, 0, 12, 5).AddComponent<Animation>().gameObject.AddComponent<FlagAnim>();

@@ -151,6 +151,25 @@ public class KickTests
 		}
 	}
 
+	// The bonuses a stage does not use are parked out of play: a ball lost short of the goal,
+	// which goes on falling, collects none of them.
+	[Fact]
+	public void BallLostShortOfTheGoalCollectsNoHiddenBonus()
+	{
+		using (Game game = Game.Unlocked().Playing("ButtonCollege"))
+		{
+			HitUntil(game, s => s.PlayerStartPositionType == StageInfo.DistanceType.FAR);
+			int balls = game.Manager.GetBalls();
+			game.TakeLog();
+			game.Kick(18);
+			game.Run("wait 75");
+			game.Until(() => game.Aiming, 1000);
+			Assert.DoesNotContain("on bonus hit", game.TakeLog());
+			Assert.Equal(balls - 1, game.Manager.GetBalls());
+			Assert.Contains("textField: TOO SHORT! BALL LOST", Flyers(game));
+		}
+	}
+
 	// With three balls an extra-ball stage offers currency instead.
 	[Fact]
 	public void ExtraBallStageWithThreeBallsPaysCurrency()

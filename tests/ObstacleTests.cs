@@ -46,13 +46,14 @@ public class ObstacleTests
 			int balls = game.Manager.GetBalls();
 			game.Run("wait 175");
 			FKBall ball = game.Manager.Ball;
+			float goalX = GameObject.FindGameObjectWithTag("Door").transform.position.x;
 			game.Run("down space", "wait " + game.HoldForTarget(), "up space");
 			game.Until(() => !ball.IsGrounded, 200);
 			bool reversed = false;
 			for (int i = 0; i < 300 && !ball.IsGrounded; i++)
 			{
 				game.Run("wait 1");
-				reversed |= ball.transform.position.x > 5 && ball.rigidbody.velocity.x > 0;
+				reversed |= ball.transform.position.x - goalX > 5 && ball.rigidbody.velocity.x > 0;
 			}
 			BalloonAnim obstacle = UnityEngine.Object.FindObjectOfType<BalloonAnim>();
 			Assert.True(ball.HitType == FKBall.HitTypes.nothing, "the kick hit the " + ball.HitType + "; balloon player in state "
