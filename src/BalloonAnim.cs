@@ -155,7 +155,7 @@ public class BalloonAnim : MonoBehaviour
 
             if (!flying)
             {
-				playerAnim.gameObject.transform.LookAt(dir);
+				playerAnim.gameObject.transform.LookAt(pos + dir);
 
                 if (playerAnim["balloonStayToFly"].normalizedTime >= 1)
                 {
@@ -219,7 +219,7 @@ public class BalloonAnim : MonoBehaviour
 			dir.y = 0;
 			// The height is removed from the direction so the body turns only around the vertical
 			// axis.
-			playerAnim.gameObject.transform.LookAt(dir);
+			playerAnim.gameObject.transform.LookAt(pos + dir);
 
 			UpdateBalloon();
 		}
@@ -271,7 +271,7 @@ public class BalloonAnim : MonoBehaviour
 
 			Vector3 dir = targetPlayer.position - pos;
 			dir.y = 0;
-			playerAnim.gameObject.transform.LookAt(dir);
+			playerAnim.gameObject.transform.LookAt(pos + dir);
 
 			UpdateBalloon();
 		}
@@ -348,6 +348,7 @@ public class BalloonAnim : MonoBehaviour
 	private void OnReset()
 	{
 		fsm.State = State.Stay;
+		balloon.SetActive(true);
 	}
 
 	private void OnBalloonHit()

@@ -45,6 +45,11 @@ public class ObstacleTests
 			ReachWithoutFire(game, BalloonStage);
 			int balls = game.Manager.GetBalls();
 			game.Run("wait 175");
+			// The risen body turns about the vertical only, to face the kicker.
+			BalloonAnim obstacle = UnityEngine.Object.FindObjectOfType<BalloonAnim>();
+			Vector3 toKicker = GameObject.FindGameObjectWithTag("Players").transform.GetChild(1).GetChild(1).position - obstacle.transform.position;
+			toKicker.y = 0;
+			Assert.True(Vector3.Angle(obstacle.transform.forward, toKicker) < 1, "the balloon player faces " + obstacle.transform.forward);
 			FKBall ball = game.Manager.Ball;
 			float goalX = GameObject.FindGameObjectWithTag("Door").transform.position.x;
 			game.Run("down space", "wait " + game.HoldForTarget(), "up space");
@@ -55,7 +60,6 @@ public class ObstacleTests
 				game.Run("wait 1");
 				reversed |= ball.transform.position.x - goalX > 5 && ball.rigidbody.velocity.x > 0;
 			}
-			BalloonAnim obstacle = UnityEngine.Object.FindObjectOfType<BalloonAnim>();
 			Assert.True(ball.HitType == FKBall.HitTypes.nothing, "the kick hit the " + ball.HitType + "; balloon player in state "
 				+ obstacle.FSMState + " at " + obstacle.transform.position + ", balloon at " + obstacle.balloon.transform.position);
 			Assert.True(reversed, "the ball was not sent back; it ended at " + ball.transform.position);
