@@ -73,7 +73,9 @@ public class StageInfo
 			case StageInfo.DistanceType.FAR:
 				kpPlayerPositions = m_pLevelsManager.farPositions;
 				break;
-			// VERY_FAR has no case and falls back to the close positions.
+			case StageInfo.DistanceType.VERY_FAR:
+				kpPlayerPositions = m_pLevelsManager.veryFarPosition;
+				break;
 			default:
 				kpPlayerPositions = m_pLevelsManager.closePositions;
 				break;

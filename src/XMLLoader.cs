@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
@@ -72,19 +73,18 @@ public class XMLLoader
 
 			StageInfo kStageInfo = new StageInfo(pLevelManager);
 
-			// float.Parse uses the current culture, so a comma decimal separator on some locales
-			// changes how "1.5" is read.
-			kStageInfo.WindSpeed = float.Parse(kCharacterNode.SelectSingleNode("WindSpeed").InnerText);
+			// Decimals are written with a dot, whatever the player's locale.
+			kStageInfo.WindSpeed = float.Parse(kCharacterNode.SelectSingleNode("WindSpeed").InnerText, CultureInfo.InvariantCulture);
 			// Parsed as uint then stored in a float, so a negative or fractional direction fails
 			// to parse.
 			kStageInfo.WindDirection = uint.Parse(kCharacterNode.SelectSingleNode("WindDirection").InnerText);
 			kStageInfo.PlayerStartSubPositionType = uint.Parse(kCharacterNode.SelectSingleNode("PlayerStartSubPositionType").InnerText);
 			kStageInfo.StartShootAngle = int.Parse(kCharacterNode.SelectSingleNode("StartShootAngle").InnerText);
 			kStageInfo.BalloonObstaclePositionType = int.Parse(kCharacterNode.SelectSingleNode("BalloonObstaclePositionType").InnerText);
-			kStageInfo.HordeTimeToReach = float.Parse(kCharacterNode.SelectSingleNode("HordeTimeToReach").InnerText);
+			kStageInfo.HordeTimeToReach = float.Parse(kCharacterNode.SelectSingleNode("HordeTimeToReach").InnerText, CultureInfo.InvariantCulture);
 			
-			kStageInfo.BalloonHeight = float.Parse(kCharacterNode.SelectSingleNode("BalloonHeight").InnerText);
-			kStageInfo.BalloonMovementSpeed = float.Parse(kCharacterNode.SelectSingleNode("BalloonMovementSpeed").InnerText);
+			kStageInfo.BalloonHeight = float.Parse(kCharacterNode.SelectSingleNode("BalloonHeight").InnerText, CultureInfo.InvariantCulture);
+			kStageInfo.BalloonMovementSpeed = float.Parse(kCharacterNode.SelectSingleNode("BalloonMovementSpeed").InnerText, CultureInfo.InvariantCulture);
 			string kBalloonMovementType_String =  kCharacterNode.SelectSingleNode("BalloonMovementType").InnerText.Trim();
 			
 			if( kBalloonMovementType_String == "NONE")
@@ -160,12 +160,10 @@ public class XMLLoader
 				Debug.LogError("XmlLoader::FillList --- Invalid TargetPosition ! Assure the separator is a ',' (comma)");
 			}
 			
-			kStageInfo.TargetPosition = new Vector2( float.Parse(kTargetPositionStrings[0]), float.Parse(kTargetPositionStrings[1]));
+			kStageInfo.TargetPosition = new Vector2( float.Parse(kTargetPositionStrings[0], CultureInfo.InvariantCulture), float.Parse(kTargetPositionStrings[1], CultureInfo.InvariantCulture));
 			
 			
-			// Not trimmed, unlike the other enum fields, so surrounding whitespace makes it
-			// invalid.
-			string kTargetType =  kCharacterNode.SelectSingleNode("TargetType").InnerText;
+			string kTargetType =  kCharacterNode.SelectSingleNode("TargetType").InnerText.Trim();
 			
 			if( kTargetType == "QUART")
 			{

@@ -81,6 +81,16 @@ public class RuleTests
 		}
 	}
 
+	// The stage data writes decimals with a dot, whatever the player's locale.
+	[Fact]
+	public void StagesAreLoadedAlikeWhereTheDecimalSeparatorIsAComma()
+	{
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { EachModesStagesAreLoadedAsInTheXml(); }
+		finally { CultureInfo.CurrentCulture = before; }
+	}
+
 	[Fact]
 	public void XmlLoaderFailsOnABadNumberAndOnAMissingElement()
 	{
