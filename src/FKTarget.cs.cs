@@ -236,8 +236,8 @@ public class FKTarget : MonoBehaviour {
 		    
 		    activated = true;
 		    
-		    // An all-zero quaternion, not identity; the Rotate calls below build on it.
-		    transform.rotation = new Quaternion(0, 0, 0, 0);
+		    // The Rotate calls below build on the identity.
+		    transform.rotation = Quaternion.identity;
 		    if (targetType == StageInfo.TargetShapeType.FULL)
 		    {
 				

@@ -27,7 +27,7 @@ public class FlagAnim : MonoBehaviour
 		}
 		else
 		{
-			transform.rotation = new Quaternion(0.0f, 0.0f, 0.0f, 0.0f);
+			transform.rotation = Quaternion.identity;
 		}
 
 		float windspeed = kStageInfo.WindSpeed;
