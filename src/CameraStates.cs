@@ -93,6 +93,9 @@ public class CameraStates : MonoBehaviour
 	protected float 	noiseTimer = -1;
 	protected float 	noiseIntensity = 1.0f;
 	protected float 	noiseDuration = 1.0f;
+	// The rotation LateUpdate left, with and without the shake.
+	protected Quaternion shakenRotation;
+	protected Quaternion steadyRotation;
 	
 	protected Vector3 tackledCamPosEnter;
 	protected Quaternion tackledCamRotEnter;
@@ -748,6 +751,9 @@ public class CameraStates : MonoBehaviour
 	
 	void LateUpdate()
 	{
+		// A state that does not set the rotation each frame starts again from the unshaken view.
+		if(transform.rotation.Equals(shakenRotation))
+			transform.rotation = steadyRotation;
 		// The FSM is updated here rather than in Update, so that the state sets the pose before
 		// the shake is applied in the same frame.
 		camFsm.ForceUpdate();
@@ -789,7 +795,9 @@ public class CameraStates : MonoBehaviour
 		
 		// Only the orientation is shaken. The offset is added to a point 10 units ahead, so the
 		// position stays unchanged.
+		steadyRotation = transform.rotation;
 		transform.LookAt(transform.position + (transform.forward * 10.0f) + noise);
+		shakenRotation = transform.rotation;
 	}
 	
 	void OnLevelStarted()
