@@ -186,6 +186,7 @@ public class HordeAnim : MonoBehaviour
         if (hordeRunSource != null)
         {
             hordeRunSource.volume = 1;
+            hordeRunStopTime = -1.0f;
             SoundsManager.Instance.PlaySource(hordeRunSource);
         }
     }
